@@ -89,7 +89,7 @@ namespace Ixvelor.Ad
 		/// removes only itself, so the other stays attached and runs on a later event of that
 		/// format.
 		/// </summary>
-		public static void OneTimeCallback(AdFormat type, Action<bool> onClosed)
+		public static void OneTimeCallback(AdFormat type, Action<bool> onClosed = null)
 		{
 			KeyHandler.Register(KeyCode.Escape, OnBackKey, 1);
 			SoundControl.PauseBgm(true);

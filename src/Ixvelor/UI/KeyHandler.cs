@@ -18,7 +18,7 @@ namespace Ixvelor.UI
 			checkers = new Dictionary<KeyCode, KeyChecker>();
 		}	
 
-		public static void Register(KeyCode key, Func<bool> handler, int order)
+		public static void Register(KeyCode key, Func<bool> handler, int order = 0)
 		{
 			KeyChecker checker;
 			var cs = Instance.checkers;

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Ixvelor
+{
+	public class HostManager : MonoBehaviour
+	{
+		public string host;
+	}
+}

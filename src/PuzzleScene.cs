@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PuzzleScene : MonoBehaviour {
+	public void GoMenu() {
+		Application.LoadLevel("Menu");
+	}
+}

@@ -1,0 +1,9 @@
+public enum PuzzleState {
+	NONE,
+	INIT,
+	READY,
+	PLAY,
+	PAUSE,
+	BONUS,
+	RESULT
+}

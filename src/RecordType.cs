@@ -1,0 +1,5 @@
+public enum RecordType
+{
+	SCORE,
+	LEVEL
+}
