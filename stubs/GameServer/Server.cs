@@ -90,6 +90,7 @@ namespace GameServer
 				reply = Reply(path, "POST", null, 1, "body is not JSON: " + ex.Message);
 			}
 			var bytes = Encoding.UTF8.GetBytes(reply.ToString(Formatting.None));
+			e.Response.KeepAlive = false;
 			e.Response.ContentType = "application/json; charset=utf-8";
 			e.Response.ContentLength64 = bytes.Length;
 			e.Response.OutputStream.Write(bytes, 0, bytes.Length);

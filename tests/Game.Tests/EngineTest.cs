@@ -66,3 +66,26 @@ public abstract class EngineTest : IDisposable
 		return port;
 	}
 }
+
+/// <summary>
+/// Runs the stand-in game server on a free port, with BI pointed at it.
+/// </summary>
+public abstract class ServerTest : EngineTest
+{
+	protected readonly GameServer.Server server = new GameServer.Server(FreePort());
+	protected readonly string http;
+
+	protected ServerTest()
+	{
+		server.Start();
+		http = "http://127.0.0.1:" + server.Port;
+		ProjectSettings.BI_URL = http + "/bi";
+		Ixvelor.Bi.BI.ForceToLocal(false);
+	}
+
+	public override void Dispose()
+	{
+		server.Stop();
+		base.Dispose();
+	}
+}

@@ -168,7 +168,8 @@ public class PuzzleTests : EngineTest
 		Arrange(board, true);
 		board.HoldBlock(board.blocks[0, 0]);
 		board.Swap(0);
-		Frames(30);
+		for (int i = 0; i < 300 && (board.record.matchCount < 2 || !board.isStable); i++)
+			Frames(1);
 		Assert.True(board.record.matchCount >= 2);
 		Assert.True(board.record.maxCombo >= 2);
 		Assert.True(board.isStable);

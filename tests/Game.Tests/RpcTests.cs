@@ -8,23 +8,8 @@ using System.Text;
 using Ixvelor;
 using Xunit;
 
-public class RpcTests : EngineTest
+public class RpcTests : ServerTest
 {
-	readonly GameServer.Server server = new GameServer.Server(FreePort());
-	readonly string http;
-
-	public RpcTests()
-	{
-		server.Start();
-		http = "http://127.0.0.1:" + server.Port;
-	}
-
-	public override void Dispose()
-	{
-		server.Stop();
-		base.Dispose();
-	}
-
 	static RpcService Service(string host)
 	{
 		var service = Make<RpcService>("RpcService");

@@ -9,7 +9,7 @@ namespace Ixvelor.Bi
 {
 	/// <summary>
 	/// Posts each event's line to the BI endpoint; forced or failed lines are appended to the local
-	/// log file instead. pending counts the lines not yet posted or written.
+	/// log file instead. pending counts the local writes not yet done.
 	/// </summary>
 	public class BiLogger
 	{
@@ -27,7 +27,6 @@ namespace Ixvelor.Bi
 		{
 			var logger = SingletonClass<BiLogger>.Instance;
 			var line = new BiEvent(id, info).ToOneLine();
-			Interlocked.Increment(ref logger.pending);
 			if (forceToLocal)
 			{
 				logger.writeLocal(line);
@@ -35,15 +34,14 @@ namespace Ixvelor.Bi
 			}
 			var param = new Hashtable { { "event", line } };
 			CoroutineTool.Run(HttpManager.Instance.makeRequest<string>(ProjectSettings.BI_URL, param, (r) => {
-				if (r.isSuccess)
-					Interlocked.Decrement(ref logger.pending);
-				else
+				if (!r.isSuccess)
 					logger.writeLocal(line);
 			}, "POST"));
 		}
 
 		private void writeLocal(string line)
 		{
+			Interlocked.Increment(ref pending);
 			Task.Run(() => {
 				try
 				{
