@@ -376,7 +376,7 @@ namespace UnityEngine
 			{
 				var t = f.FieldType;
 				bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
-				if (serialized && f.GetValue(c) == null && t.IsClass && t.IsSerializable && t != typeof(string)
+				if (serialized && f.GetValue(c) == null && t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && t != typeof(string)
 					&& !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
 					f.SetValue(c, Activator.CreateInstance(t));
 			}

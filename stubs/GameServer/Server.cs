@@ -25,6 +25,7 @@ namespace GameServer
 		{
 			Port = port;
 			http = new HttpServer(IPAddress.Loopback, port);
+			http.Log.Output = (data, file) => { };
 			http.OnPost += OnPost;
 			http.AddWebSocketService<Session>("/", session => session.Owner = this);
 		}
