@@ -495,12 +495,6 @@ namespace UnityEngine
 		{
 			Set(key, value.ToString(CultureInfo.InvariantCulture));
 		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			File.Delete(FilePath);
-		}
 	}
 
 	public enum SystemLanguage
@@ -596,8 +590,6 @@ namespace UnityEngine
 
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
 		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-		public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0}, {1})", x, y);
 	}
 
 	public struct Vector3
