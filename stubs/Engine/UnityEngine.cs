@@ -40,10 +40,7 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj)
 		{
-			if (obj is GameObject go)
-				go.DestroyObject();
-			else if (obj is Component c)
-				c.gameObject.RemoveComponent(c);
+			(obj as GameObject)?.DestroyObject();
 		}
 
 		public static void DontDestroyOnLoad(Object obj)
@@ -192,12 +189,6 @@ namespace UnityEngine
 		Transform _parent;
 		public Vector3 position;
 
-		public Transform parent
-		{
-			get { return _parent; }
-			set { SetParent(value); }
-		}
-
 		public void SetParent(Transform p)
 		{
 			_parent?.children.Remove(this);
@@ -208,20 +199,7 @@ namespace UnityEngine
 
 	public class Behaviour : Component
 	{
-		bool _enabled = true;
-
-		public bool enabled
-		{
-			get { return _enabled; }
-			set
-			{
-				if (_enabled == value)
-					return;
-				_enabled = value;
-				if (gameObject.activeSelf && this is MonoBehaviour b)
-					b.Send(value ? "OnEnable" : "OnDisable");
-			}
-		}
+		public bool enabled { get; set; } = true;
 	}
 
 	public class MonoBehaviour : Behaviour
