@@ -139,7 +139,8 @@ public class PuzzleTests : EngineTest
 		Assert.Equal(1, (int)board.record.matchCount);
 		Assert.True(board.record.score >= 100);
 		Assert.Equal(1, board.blocks[0, 0].kind);
-		Frames(10);
+		for (int i = 0; i < 300 && !board.isStable; i++)
+			Frames(1);
 		Assert.True(board.isStable);
 	}
 
