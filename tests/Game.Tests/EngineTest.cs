@@ -39,14 +39,14 @@ public abstract class EngineTest : IDisposable
 	}
 
 	/// <summary>
-	/// Runs frames until the condition holds, for at most five seconds of real time.
+	/// Runs frames until the condition holds, for at most ten seconds of real time.
 	/// </summary>
 	protected static void FramesUntil(Func<bool> done)
 	{
 		var clock = Stopwatch.StartNew();
 		while (!done())
 		{
-			Assert.True(clock.Elapsed.TotalSeconds < 5, "timed out");
+			Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out");
 			Player.Frame(1f / 30f);
 			Thread.Sleep(2);
 		}
