@@ -5,39 +5,43 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
+using System.Net.WebSockets;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WebSocketSharp;
-using WebSocketSharp.Server;
 
 namespace GameServer
 {
 	public class Server
 	{
-		readonly HttpServer http;
+		readonly HttpListener http = new HttpListener();
 		readonly List<string> biLines = new List<string>();
 		readonly ConcurrentDictionary<string, string> uidByToken = new ConcurrentDictionary<string, string>();
+		internal readonly ConcurrentDictionary<Session, bool> sessions = new ConcurrentDictionary<Session, bool>();
 
 		public int Port { get; }
 
 		public Server(int port)
 		{
 			Port = port;
-			http = new HttpServer(IPAddress.Loopback, port);
-			http.Log.Output = (data, file) => { };
-			http.OnPost += OnPost;
-			http.AddWebSocketService<Session>("/", session => session.Owner = this);
+			http.Prefixes.Add("http://127.0.0.1:" + port + "/");
 		}
 
 		public void Start()
 		{
 			http.Start();
+			Task.Run(Accept);
 		}
 
 		public void Stop()
 		{
 			http.Stop();
+			foreach (var session in sessions.Keys)
+			{
+				session.Abort();
+			}
 		}
 
 		public string[] BiEvents()
@@ -72,7 +76,34 @@ namespace GameServer
 			return token != null && token.Type == JTokenType.String ? (string)token : null;
 		}
 
-		void OnPost(object sender, HttpRequestEventArgs e)
+		async Task Accept()
+		{
+			while (true)
+			{
+				HttpListenerContext context;
+				try
+				{
+					context = await http.GetContextAsync();
+				}
+				catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is InvalidOperationException)
+				{
+					return;
+				}
+				_ = Task.Run(async () =>
+				{
+					if (context.Request.IsWebSocketRequest)
+					{
+						await Session.Run(this, context);
+					}
+					else
+					{
+						OnPost(context);
+					}
+				});
+			}
+		}
+
+		void OnPost(HttpListenerContext e)
 		{
 			var path = e.Request.Url.AbsolutePath;
 			string body;
@@ -91,10 +122,10 @@ namespace GameServer
 				reply = Reply(path, "POST", null, 1, "body is not JSON: " + ex.Message);
 			}
 			var bytes = Encoding.UTF8.GetBytes(reply.ToString(Formatting.None));
-			e.Response.KeepAlive = false;
 			e.Response.ContentType = "application/json; charset=utf-8";
 			e.Response.ContentLength64 = bytes.Length;
 			e.Response.OutputStream.Write(bytes, 0, bytes.Length);
+			e.Response.Close();
 		}
 
 		JObject Answer(string path, JToken body)
@@ -123,32 +154,77 @@ namespace GameServer
 		}
 	}
 
-	class Session : WebSocketBehavior
+	class Session
 	{
 		readonly HashSet<string> channels = new HashSet<string>();
-		bool gzip;
+		readonly string id = Guid.NewGuid().ToString("N");
+		readonly SemaphoreSlim sending = new SemaphoreSlim(1);
+		readonly Server owner;
+		readonly WebSocket socket;
+		readonly bool gzip;
 
-		internal Server Owner { get; set; }
-
-		protected override void OnOpen()
+		Session(Server owner, WebSocket socket, bool gzip)
 		{
-			gzip = Context.QueryString["gzip"] == "true";
-			if (!Owner.Issued(Context.QueryString["token"]))
+			this.owner = owner;
+			this.socket = socket;
+			this.gzip = gzip;
+		}
+
+		internal static async Task Run(Server owner, HttpListenerContext context)
+		{
+			var query = context.Request.QueryString;
+			var socket = (await context.AcceptWebSocketAsync(null)).WebSocket;
+			if (!owner.Issued(query["token"]))
 			{
-				Context.WebSocket.Close(CloseStatusCode.PolicyViolation, "bad token");
+				await socket.CloseAsync(WebSocketCloseStatus.PolicyViolation, "bad token", CancellationToken.None);
+				return;
+			}
+			var session = new Session(owner, socket, query["gzip"] == "true");
+			owner.sessions[session] = true;
+			try
+			{
+				var buffer = new byte[8192];
+				var message = new MemoryStream();
+				while (true)
+				{
+					var got = await socket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+					if (got.MessageType == WebSocketMessageType.Close)
+					{
+						await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None);
+						break;
+					}
+					message.Write(buffer, 0, got.Count);
+					if (got.EndOfMessage)
+					{
+						await session.OnMessage(Encoding.UTF8.GetString(message.ToArray()));
+						message.SetLength(0);
+					}
+				}
+			}
+			catch (Exception e) when (e is WebSocketException || e is ObjectDisposedException)
+			{
+			}
+			finally
+			{
+				owner.sessions.TryRemove(session, out _);
 			}
 		}
 
-		protected override void OnMessage(MessageEventArgs e)
+		internal void Abort()
+		{
+			socket.Abort();
+		}
+
+		async Task OnMessage(string text)
 		{
 			JObject request;
 			try
 			{
-				request = JObject.Parse(e.IsText ? e.Data : Encoding.UTF8.GetString(e.RawData));
+				request = JObject.Parse(text);
 			}
 			catch (JsonReaderException ex)
 			{
-				Deliver(Server.Reply(null, null, null, 1, "frame is not a JSON object: " + ex.Message));
+				await Deliver(Server.Reply(null, null, null, 1, "frame is not a JSON object: " + ex.Message));
 				return;
 			}
 			var path = Server.Text(request["path"]);
@@ -157,35 +233,35 @@ namespace GameServer
 			switch (action?.ToLowerInvariant())
 			{
 				case "post":
-					Deliver(Server.Reply(path, action, data));
+					await Deliver(Server.Reply(path, action, data));
 					break;
 				case "join":
 					lock (channels)
 					{
 						channels.Add(path);
 					}
-					Deliver(Server.Reply(path, action, data));
+					await Deliver(Server.Reply(path, action, data));
 					break;
 				case "leave":
 					lock (channels)
 					{
 						channels.Remove(path);
 					}
-					Deliver(Server.Reply(path, action, data));
+					await Deliver(Server.Reply(path, action, data));
 					break;
 				case "publish":
-					Deliver(Server.Reply(path, action, data));
-					var push = Server.Reply(path, "SUBSCRIBE", data, sender: ID);
-					foreach (var session in Sessions.Sessions)
+					await Deliver(Server.Reply(path, action, data));
+					var push = Server.Reply(path, "SUBSCRIBE", data, sender: id);
+					foreach (var other in owner.sessions.Keys)
 					{
-						if (session is Session other && other.State == WebSocketState.Open && other.Joined(path))
+						if (other.Joined(path))
 						{
-							other.Deliver(push);
+							await other.Deliver(push);
 						}
 					}
 					break;
 				default:
-					Deliver(Server.Reply(path, action, null, 1, "unknown action: " + (action ?? "(none)")));
+					await Deliver(Server.Reply(path, action, null, 1, "unknown action: " + (action ?? "(none)")));
 					break;
 			}
 		}
@@ -198,21 +274,32 @@ namespace GameServer
 			}
 		}
 
-		void Deliver(JObject reply)
+		async Task Deliver(JObject reply)
 		{
-			var text = reply.ToString(Formatting.None);
-			if (!gzip)
+			var bytes = Encoding.UTF8.GetBytes(reply.ToString(Formatting.None));
+			var type = WebSocketMessageType.Text;
+			if (gzip)
 			{
-				Send(text);
-				return;
+				using var packed = new MemoryStream();
+				using (var zip = new GZipStream(packed, CompressionLevel.Optimal))
+				{
+					zip.Write(bytes, 0, bytes.Length);
+				}
+				bytes = packed.ToArray();
+				type = WebSocketMessageType.Binary;
 			}
-			using var packed = new MemoryStream();
-			using (var zip = new GZipStream(packed, CompressionLevel.Optimal))
+			await sending.WaitAsync();
+			try
 			{
-				var raw = Encoding.UTF8.GetBytes(text);
-				zip.Write(raw, 0, raw.Length);
+				await socket.SendAsync(new ArraySegment<byte>(bytes), type, true, CancellationToken.None);
 			}
-			Send(packed.ToArray());
+			catch (Exception e) when (e is WebSocketException || e is ObjectDisposedException)
+			{
+			}
+			finally
+			{
+				sending.Release();
+			}
 		}
 	}
 }
