@@ -34,7 +34,7 @@ public class Cover : Singleton<Cover>
 
 	public void UpdateAspect()
 	{
-		if (Camera.current == null)
+		if (mCoverCam == null)
 			return;
 		var cams = Camera.allCameras;
 		var length = cams.Length;

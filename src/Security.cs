@@ -14,6 +14,7 @@ public struct SecFloat
 	{
 		// The float's bits are reinterpreted as an int so they can be XORed.
 		_num = f2i(v) ^ _key;
+		_set = true;
 	}
 
 	public static void Initialize()
@@ -24,8 +25,8 @@ public struct SecFloat
 
 	private float num
 	{
-		get { return i2f(_num ^ _key); }
-		set { _num = f2i(value) ^ _key; }
+		get { return _set ? i2f(_num ^ _key) : 0f; }
+		set { _num = f2i(value) ^ _key; _set = true; }
 	}
 
 	private static int f2i(float var)
@@ -42,6 +43,7 @@ public struct SecFloat
 	}
 
 	private int _num;
+	private bool _set;
 
 	/// <summary>
 	/// Compares plain values, not encoded ones.
@@ -122,6 +124,7 @@ public struct SecLong
 		// The positive int key widens without sign bits, so only the low 17 bits change (99999 <
 		// 131072).
 		_num = v ^ _key;
+		_set = true;
 	}
 
 	public static void Initialize()
@@ -135,11 +138,12 @@ public struct SecLong
 	}
 
 	private long _num;
+	private bool _set;
 
 	private long num
 	{
-		get { return _num ^ _key; }
-		set { _num = value ^ _key; }
+		get { return _set ? _num ^ _key : 0L; }
+		set { _num = value ^ _key; _set = true; }
 	}
 
 	public override string ToString()

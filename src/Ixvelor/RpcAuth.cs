@@ -29,9 +29,10 @@ namespace Ixvelor
 		{
 			return StartCoroutine(HttpManager.Instance.makeRequest<string>(authUrl,
 				PROFILE, (r) => {
-					// The token is stored before the callback runs, so callbacks can read
-					// RpcAuth.Instance.token.
-					this.token = r.data;
+					// A new token is stored before the callback runs, so callbacks can read
+					// RpcAuth.Instance.token; a failed request keeps the old one.
+					if (r.isSuccess)
+						this.token = r.data;
 					if (callback != null) {
 						callback (r);
 					}

@@ -20,6 +20,8 @@ namespace Ixvelor
 		/// Minimum gap between reconnect attempts made in FixedUpdate.
 		/// </summary>
 		private float retryInterval = 0.2f;  // seconds
+		private System.Threading.Tasks.Task connecting = System.Threading.Tasks.Task.CompletedTask;
+		private volatile bool opened;
 
 		public void init(){
 		}
@@ -36,7 +38,7 @@ namespace Ixvelor
 				var token = RpcAuth.Instance.token;
 				ws = new WebSocket (host + "/?token=" + token + "&gzip=true");
 				// Every open, including reconnects, resubscribes all stored channels.
-				ws.OnOpen += this.Rejoin;
+				ws.OnOpen += (sender, e) => this.opened = true;
 				ws.OnError += (sender, e) => {
 				}; 
 			});
@@ -85,10 +87,16 @@ namespace Ixvelor
 			if (ws == null)
 				return;
 			
+			// The connect runs off the main thread and raises OnOpen there, so Rejoin, which starts
+			// coroutines, runs here.
+			if (this.opened) {
+				this.opened = false;
+				this.Rejoin(this.ws, EventArgs.Empty);
+			}
 			// Time.time keeps attempts at least retryInterval apart, e.g. no more than about five
 			// per second at 0.2 s.
-			if(ws.ReadyState != WebSocketState.Open && Time.time - this.lastTry > this.retryInterval){
-				this.ws.Connect();
+			if(ws.ReadyState != WebSocketState.Open && this.connecting.IsCompleted && Time.time - this.lastTry > this.retryInterval){
+				this.connecting = System.Threading.Tasks.Task.Run(this.ws.Connect);
 				this.lastTry = Time.time;
 			}
 		}
@@ -142,9 +150,10 @@ namespace Ixvelor
 				EventHandler<MessageEventArgs> evth = null;
 				evth = (sender, e) => {
 					// Only pushes with action SUBSCRIBE for this path reach the listener; the
-					// handler stays attached until leave.
+					// handler stays attached until leave or the next join of this path.
 					parseResponse<T> (e.RawData, path, "SUBSCRIBE", listener);
 				};
+				ws.OnMessage -= (EventHandler<MessageEventArgs>)eventHandlers [path];
 				eventHandlers [path] = evth;
 				listeners [path] = listener;
 				ws.OnMessage += evth;

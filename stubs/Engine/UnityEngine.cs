@@ -541,7 +541,8 @@ namespace UnityEngine
 		public static Camera[] allCameras =>
 			Player.Components().OfType<Camera>().Where(c => c.enabled && c.gameObject.activeSelf).ToArray();
 
-		public static Camera current => allCameras.FirstOrDefault();
+		// Unity sets it only while a camera renders, and the stand-in renders nothing.
+		public static Camera current => null;
 	}
 
 	public static class Screen

@@ -60,6 +60,8 @@ public class AdTests : ServerTest
 		Chartboost.CloseImpression();
 		Assert.Equal(new[] { true }, results);
 		Assert.True(bgm.isPlaying);
+		Interstitial.ShowAd(AdLocation.GameOver, true, results.Add);
+		Assert.Equal(new[] { true, false }, results);
 
 		Util.SetServerTime(Util.unixTime + 601000);
 		Assert.True(Interstitial.CanShowAd());

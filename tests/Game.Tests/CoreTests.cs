@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
 using Ixvelor.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -103,6 +105,8 @@ public class CoreTests : EngineTest
 		Assert.Equal(2.5f, (float)f);
 		Assert.Equal(1L << 40, (long)l);
 		Assert.Equal(2, (int)f);
+		Assert.Equal(0f, (float)default(SecFloat));
+		Assert.Equal(0L, (long)default(SecLong));
 	}
 
 	[Fact]
@@ -149,5 +153,11 @@ public class CoreTests : EngineTest
 		Input.PressKey(KeyCode.Escape);
 		Frames(1);
 		Assert.Equal(new[] { "first", "late" }, calls);
+
+		var twice = Task.Run(() => {
+			KeyHandler.Register(KeyCode.Escape, late, 40000);
+			KeyHandler.Register(KeyCode.Escape, late, 40000);
+		});
+		Assert.True(SpinWait.SpinUntil(() => twice.IsCompleted, 5000), "a second handler at a high order never registers");
 	}
 }

@@ -1,10 +1,13 @@
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using Ixvelor;
 using Xunit;
 
@@ -35,6 +38,13 @@ public class RpcTests : ServerTest
 		Assert.True(reply.isSuccess);
 		Assert.Equal(32, reply.data.Length);
 		Assert.Equal(reply.data, RpcAuth.Instance.token);
+
+		var token = reply.data;
+		reply = null;
+		RpcAuth.Instance.getToken("http://127.0.0.1:" + FreePort() + "/auth", r => reply = r);
+		FramesUntil(() => reply != null);
+		Assert.False(reply.isSuccess);
+		Assert.Equal(token, RpcAuth.Instance.token);
 	}
 
 	[Fact]
@@ -77,6 +87,23 @@ public class RpcTests : ServerTest
 		service.request<Dictionary<string, string>>("/hello", cmd, r => reply = r);
 		FramesUntil(() => reply != null);
 		Assert.Single(heard);
+	}
+
+	[Fact]
+	public void WebsocketConnectLeavesTheFramesRunning()
+	{
+		var silent = new TcpListener(IPAddress.Loopback, 0);
+		silent.Start();
+		silent.AcceptSocketAsync().ContinueWith(t => {
+			Thread.Sleep(5000);
+			t.Result.Close();
+		});
+		WebsockManager.Instance.Auth(http + "/auth", "ws://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port);
+		FramesUntil(() => RpcAuth.Instance.token != null);
+		var clock = Stopwatch.StartNew();
+		Frames(10);
+		silent.Stop();
+		Assert.InRange(clock.Elapsed.TotalSeconds, 0, 2);
 	}
 
 	[Fact]

@@ -86,33 +86,34 @@ namespace Ixvelor.Ad
 
 		/// <summary>
 		/// Each call registers one dismiss and one failure handler for type; whichever fires
-		/// removes only itself, so the other stays attached and runs on a later event of that
-		/// format.
+		/// removes both.
 		/// </summary>
 		public static void OneTimeCallback(AdFormat type, Action<bool> onClosed = null)
 		{
 			KeyHandler.Register(KeyCode.Escape, OnBackKey, 1);
 			SoundControl.PauseBgm(true);
 			Action<CBLocation> success = null;
-			// The handler is declared first and assigned afterwards so the lambda can refer to
-			// itself to unregister.
+			Action<CBLocation, CBImpressionError> failed = null;
+			// The handlers are declared first and assigned afterwards so each lambda can refer to
+			// both to unregister.
 			success = (CBLocation loc) =>
 			{
 				if (onClosed != null)
 					onClosed(true);
 
 				ChartBoost.registerDismiss(type, success, false);
+				ChartBoost.registerFailed(type, failed, false);
 				OnCloseAd(type);
 			};
 
 			ChartBoost.registerDismiss(type, success, true);
 
-			Action<CBLocation, CBImpressionError> failed = null;
 			failed = (CBLocation ev, CBImpressionError err) =>
 			{
 				if (onClosed != null)
 					onClosed(false);
 
+				ChartBoost.registerDismiss(type, success, false);
 				ChartBoost.registerFailed(type, failed, false);
 				OnCloseAd(type);
 			};

@@ -61,22 +61,22 @@ namespace Ixvelor.UI
 	/// </summary>
 	public class KeyChecker
 	{
-		private SortedList<float, Func<bool>> keyHandlers;
+		private SortedList<double, Func<bool>> keyHandlers;
 		private KeyCode key;
 
 		public KeyChecker(KeyCode key)
 		{
 			this.key = key;
-			keyHandlers = new SortedList<float, Func<bool>>();
+			keyHandlers = new SortedList<double, Func<bool>>();
 		}
 
 		public void Register(Func<bool> handler, int order)
 		{
-			float neworder = (float)order;
+			double neworder = order;
 			// Equal orders are nudged so both handlers are kept: two at order 5 become 5 and
 			// 5.001.
 			while(keyHandlers.ContainsKey(neworder))
-				neworder += 0.001f;
+				neworder += 0.001;
 			
 			keyHandlers.Add(neworder, handler);
 		}
