@@ -260,7 +260,7 @@ namespace Ixvelor
 				response = str.ToObj<Response<T>> ();
 				// path must match exactly, including the host prefix; a null action throws and is
 				// reported as UNKNOWN_ERROR.
-				if (response.path != path || response.action.ToUpper() != action.ToUpper()) {
+				if (response.path != path || response.action.ToUpperInvariant() != action.ToUpperInvariant()) {
 					return false;
 				}
 			} catch (System.Reflection.TargetInvocationException e) {

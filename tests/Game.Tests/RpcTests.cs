@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
@@ -135,5 +136,7 @@ public class RpcTests : ServerTest
 		Assert.False(ws.parseResponse<string>(Gzipped("{\"path\":\"/q\",\"action\":\"post\"}"), "/p", "POST", r => reply = r));
 		Assert.True(ws.parseResponse<string>(Gzipped("{\"path\":\"/p\",\"action\":\"post\",\"data\":\"d\"}"), "/p", "POST", r => reply = r));
 		Assert.Equal("d", reply.data);
+		CultureInfo.CurrentCulture = new CultureInfo("tr-TR");
+		Assert.True(ws.parseResponse<string>(Gzipped("{\"path\":\"/p\",\"action\":\"join\"}"), "/p", "JOIN", null));
 	}
 }
