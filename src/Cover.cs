@@ -37,22 +37,21 @@ public class Cover : Singleton<Cover>
 		if (mCoverCam == null)
 			return;
 		var cams = Camera.allCameras;
-		var length = cams.Length;
-		for (int i = 0; i < length; i++) {
-			var t = Camera.allCameras[i];
-			if (t == null)
+		for (int i = 0; i < cams.Length; i++) {
+			var cam = cams[i];
+			if (cam == null)
 				continue;
 			// Skips every camera once the cover camera already has the target aspect.
 			if(Mathf.Abs(mCoverCam.aspect - targetAspect) <= float.Epsilon)
 				continue;
 			// Cameras tagged "cover" keep the full screen.
-			if(t.tag == "cover")
+			if(cam.tag == "cover")
 				continue;
-			t.aspect = targetAspect;
+			cam.aspect = targetAspect;
 			float width = Screen.height * targetAspect;
 			// Pillarboxes the view centered. Example: a 1440x1920 screen gives width 1080, so the
 			// rect is x 0.125, w 0.75.
-			t.rect = new Rect((1.0f - width / Screen.width) / 2.0f, 0.0f, width / Screen.width, 1.0f);
+			cam.rect = new Rect((1.0f - width / Screen.width) / 2.0f, 0.0f, width / Screen.width, 1.0f);
 		}
 	}
 
