@@ -60,7 +60,7 @@ public class Record : MonoBehaviour {
 	/// </summary>
 	public float TimeLimit {
 		get {
-			return Mathf.Max(30f, Singleton<Rule>.Instance.PlayTime - ((int)level - 1) * 2);
+			return Mathf.Max(30f, Singleton<Rule>.Instance.PlayTime - (level - 1) * 2);
 		}
 	}
 
@@ -112,7 +112,7 @@ public class Record : MonoBehaviour {
 		missCount += 1;
 
 		// 一定数ミスったらコンボキャンセル
-		if(missCount > (int)Singleton<Rule>.Instance.MaxMissCount) {
+		if(missCount > Singleton<Rule>.Instance.MaxMissCount) {
 			CancelCombo();
 		}
 	}

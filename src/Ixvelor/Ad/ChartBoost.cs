@@ -87,10 +87,9 @@ namespace Ixvelor.Ad
 			// such name falls back to Default rather than failing.
 			try
 			{
-				var al = (AdLocation) Enum.Parse(typeof(AdLocation), n);
-				return al;
+				return (AdLocation) Enum.Parse(typeof(AdLocation), n);
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 				return AdLocation.Default;
 			}

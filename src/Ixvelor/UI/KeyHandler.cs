@@ -102,8 +102,7 @@ namespace Ixvelor.UI
 		public bool CheckKeyEvent()
 		{
 			if(Input.GetKeyDown(key)){
-				var count = keyHandlers.Count;
-				if(count > 0)
+				if(keyHandlers.Count > 0)
 					InvokeEvent();
 				// Reports the key as handled even with no handlers, which still stops other keys
 				// that frame.
